@@ -254,5 +254,6 @@ public static class Level
 		g.static2.Play();
 		g.heartbeat.Play();
 		Hands();
+		ButtonAt(new Vector3(0, 1.6f, -1.5f), g.RestartGame);
 	}
 }

@@ -122,7 +122,7 @@ public class GlitchManager : MonoBehaviour
 
 	public void RestartGame ()
 	{
-			
+		Application.LoadLevel(Application.loadedLevel);
 	}
 
 	float GetGlitchLevel ()

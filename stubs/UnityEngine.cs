@@ -231,7 +231,7 @@ namespace UnityEngine
 	// The host's part: builds the level, steps frames, holds input and draws the editor's gizmos.
 	public static class Host
 	{
-		static Action level;
+		internal static Action level;
 		public static bool quit;
 
 		// Destroys every object in the scene and builds the level again.
@@ -297,7 +297,11 @@ namespace UnityEngine
 
 	public static class Application
 	{
+		public static int loadedLevel => 0;
 		public static void Quit () => Host.quit = true;
+
+		// Destroys every object in the scene and builds the level again; statics stay.
+		public static void LoadLevel (int index) => Host.Load(Host.level);
 	}
 
 	public enum KeyCode { A, D, E, M, P, S, U, W, Escape, Mouse0 }

@@ -425,6 +425,21 @@ public class Tests
 	}
 
 	[Fact]
+	public void RestartButtonGivesAFreshLevelAfterDeath ()
+	{
+		Host.Load(Build);
+		GlitchManager dead = GlitchManager.instance;
+		dead.Die();
+		Host.Hold(2);
+		Run(1);
+		Host.Hold(0, KeyCode.E);
+		Run(0.1f);
+		Assert.NotEqual(dead, GlitchManager.instance);
+		Run(1);
+		Near(0.19f, GlitchManager.instance.health);
+	}
+
+	[Fact]
 	public void LookAtPlayerFacesAway ()
 	{
 		Player(new Vector3(0, 1, 0));
