@@ -34,7 +34,7 @@ public static class Program
 			"{0:0.0}s at {1} health {2:0.00} insanity {3:0.00} glitch {4:0.00} chased {5} lights {6} doors {7} creatures {8}",
 			Time.time, PlayerController.instance.transform.position, g.health, g.insanity, g.glitchLevel, g.isChased ? "yes" : "no",
 			string.Join(",", g.lights.Select(l => l.state)),
-			string.Join(",", Level.doors.Select(d => d.GetComponent<Door>() && d.GetComponent<Door>().open ? "open" : "shut")),
+			string.Join(",", Level.doors.Select(d => d.GetComponent<Door>()?.open == true ? "open" : "shut")),
 			UnityEngine.Object.FindObjectsOfType<NPCBase>().Length);
 	}
 }

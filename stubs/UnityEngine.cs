@@ -514,10 +514,11 @@ namespace UnityEngine
 
 		public void Play ()
 		{
-			if (clip != null && !isPlaying)
+			if (clip == null)
+				return;
+			if (!isPlaying)
 				Console.WriteLine(gameObject.name + ": " + clip.name);
-			if (clip != null)
-				until = Time.time + (loop ? float.PositiveInfinity : clip.length);
+			until = Time.time + (loop ? float.PositiveInfinity : clip.length);
 		}
 
 		public void PlayOneShot (AudioClip oneShot)
