@@ -201,7 +201,7 @@ public static class Level
 		k.denied = new Material { name = "denied" };
 		k.access = new Material { name = "access" };
 		k.render = g.AddComponent<MeshRenderer>();
-		k.render.materials = new[] { new Material(), k.idle };
+		k.render.sharedMaterials = new[] { new Material(), k.idle };
 		k.deniedsfx = Clip("denied");
 		k.accesssfx = Clip("access");
 		k.source = g.AddComponent<AudioSource>();

@@ -27,6 +27,6 @@ public class Eye : NPCBase
 
 	public override void Die ()
 	{
-
+		gameObject.SetActive(false);
 	}
 }

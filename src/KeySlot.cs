@@ -69,11 +69,11 @@ public class KeySlot : MonoBehaviour {
     }
 
     private void SetMat(Material mat) {
-        // materials returns a copy, so the edited array is assigned back. The renderer needs at
+        // sharedMaterials returns a copy, so the edited array is assigned back. The renderer needs at
         // least two materials.
-        Material[] current = render.materials;
+        Material[] current = render.sharedMaterials;
         current[1] = mat;
 
-        render.materials = current;
+        render.sharedMaterials = current;
     }
 }

@@ -43,7 +43,7 @@ public class NPCSpawner : MonoBehaviour
 		if (Vector3.Distance(light.transform.position, PlayerController.instance.transform.position) > 20)
 		{
 		NPCBase NPC = (Instantiate(Input.GetKey(KeyCode.D) && Input.GetKey(KeyCode.U) && Input.GetKey(KeyCode.M) && Input.GetKey(KeyCode.P)? trump.gameObject : face.gameObject,
-		light.transform.position - Vector3.down, Quaternion.identity) as GameObject).GetComponent<NPCBase>();
+		light.transform.position + Vector3.down, Quaternion.identity) as GameObject).GetComponent<NPCBase>();
 		NPC.onDeath += OnNPCDeath;
 		currentNpcs++;
 		}

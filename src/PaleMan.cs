@@ -32,7 +32,8 @@ public class PaleMan : MonoBehaviour
 			if (GlitchManager.instance.isChased && IsPlayerInTrigger() && !IsLanternClose())
 			{
 				paleMan.SetActive(true);
-				audio.Play();
+				if (!audio.isPlaying)
+					audio.Play();
 			}
 		}
 	}

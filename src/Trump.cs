@@ -43,6 +43,7 @@ public class Trump : NPCBase
 				agent.Stop();
 				wallSet = true;
 				gameObject.SetActive(false);
+				break;
 			}
 		}
 	}

@@ -553,7 +553,7 @@ namespace UnityEngine
 		Material[] list = new Material[0];
 
 		// Gives a copy; setting it replaces the list.
-		public Material[] materials
+		public Material[] sharedMaterials
 		{
 			get { return (Material[])list.Clone(); }
 			set { list = (Material[])value.Clone(); }

@@ -263,7 +263,7 @@ public class Tests
 		Spoiled(() => light.transform.position = new Vector3(0, 3, 19), () => light.transform.position = new Vector3(0, 3, 30));
 		Run(41, 10);
 		Face face = Assert.Single(UnityEngine.Object.FindObjectsOfType<Face>());
-		Assert.True(Vector3.Distance(face.transform.position, light.transform.position) < 1.5f);
+		Assert.Equal(new Vector3(0, 2, 30), face.transform.position);
 		Run(41, 10);
 		Assert.Equal(1, Creatures());
 		face.Die();
@@ -318,14 +318,15 @@ public class Tests
 		Check(false);
 		player.transform.position = Vector3.zero;
 		Check(true);
+		player.transform.position = eye.transform.position;
+		Assert.Contains("static3", Listen(0.1f));
+		player.transform.position = Vector3.zero;
 		light.Switch(true);
 		Check(false);
 		light.Switch(false);
 		DoorAt("door", new Vector3(1.5f, 0, 10.8f), false);
-		Assert.Contains("bang", Listen(0.1f));
-		Assert.True(eye && eye.gameObject.activeSelf);
-		player.transform.position = eye.transform.position;
-		Assert.Contains("static3", Listen(0.1f));
+		Assert.Single(Listen(1).Split('\n'), s => s.Contains("bang"));
+		Assert.True(eye && !eye.gameObject.activeSelf);
 	}
 
 	[Fact]
@@ -350,6 +351,7 @@ public class Tests
 		lantern.transform.position = new Vector3(0, 1, 100);
 		Assert.Contains("PaleMan: whisper", Listen(0.1f));
 		Assert.True(pale.paleMan.activeSelf && g.isChased);
+		Assert.Contains("PaleMan: whisper", Listen(3));
 
 		pale.paleMan.SetActive(false);
 		pale.onOverride = false;
@@ -408,13 +410,13 @@ public class Tests
 		KeySlot slot = Slot(Vector3.zero, card, () => opened++);
 		Run(0.1f);
 		slot.Use();
-		Assert.Equal(slot.denied, slot.render.materials[1]);
+		Assert.Equal(slot.denied, slot.render.sharedMaterials[1]);
 		Run(1);
 		float revert = slot.revertTime;
 		slot.Use();
 		Assert.Equal(revert, slot.revertTime);
 		Run(1.1f);
-		Assert.Equal(slot.idle, slot.render.materials[1]);
+		Assert.Equal(slot.idle, slot.render.sharedMaterials[1]);
 		visible.enabled = false;
 		card.transform.position = new Vector3(0, 0, 0.5f);
 		Run(0.1f);
