@@ -132,8 +132,8 @@ public class GlitchManager : MonoBehaviour
 		{
 			float dist = Vector3.Distance(transform.position, lights[i].transform.position);
 
-			float dist2 = lights[i].GetDarknessValue();
-			float val = (falloff.Evaluate(dist) * dist2);
+			float darkness = lights[i].GetDarknessValue();
+			float val = falloff.Evaluate(dist) * darkness;
 			if (val > value)value = val;
 		}
 		float ldist = Vector3.Distance(transform.position, lantern.transform.position);
