@@ -83,7 +83,7 @@ public class LightEntity : MonoBehaviour
 		nextEvent = Time.time + Random.Range(2f, 10f);
 	}
 
-	public float GetDarknessValue (bool Checkfriends = true)
+	public float GetDarknessValue (bool checkFriends = true)
 	{
 		float result = 1;
 		switch (state)
@@ -116,7 +116,7 @@ public class LightEntity : MonoBehaviour
 			result = 0;
 		}
 
-		if (Checkfriends)
+		if (checkFriends)
 		foreach(LightEntity f in friends)
 		{
 			float val = f.GetDarknessValue(false);
