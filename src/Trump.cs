@@ -39,7 +39,7 @@ public class Trump : NPCBase
 		{
 			if (Vector3.Distance(wallpositions[i].transform.position, midPlayer) < 1.5f)
 			{
-				GameObject spawnedWall = Instantiate(wallPrefab, wallpositions[i].transform.position, wallpositions[i].transform.rotation) as GameObject;
+				Instantiate(wallPrefab, wallpositions[i].transform.position, wallpositions[i].transform.rotation);
 				agent.Stop();
 				wallSet = true;
 				gameObject.SetActive(false);
